@@ -92,9 +92,10 @@ namespace WpfApp5
         }
 
         /// <summary>
-        /// mes_sel picks the target: only 3 writes to text_down_saidai, while 1, 2 and any other
-        /// value only go to the console. Setting Text touches a WPF control, so callers on the
-        /// worker thread must marshal to the dispatcher first.
+        /// mes_sel picks the target: 2 appends a line to textbox_main_mes and scrolls, 3 writes to
+        /// text_down_saidai, while 1 and any other value only go to the console. Setting Text
+        /// touches a WPF control, so callers on the worker thread must marshal to the dispatcher
+        /// first.
         /// </summary>
         public void textbox_add(string mes_val,int mes_sel )
         {
@@ -105,7 +106,8 @@ namespace WpfApp5
                   
                    break;
                 case 2:
-
+                    textbox_main_mes.AppendText(mes_val + Environment.NewLine);
+                    textbox_main_mes.ScrollToEnd();
                     break;
                 case 3:
                     text_down_saidai.Text = mes_val;                    

@@ -91,15 +91,13 @@ namespace WpfApp5
         }
         private void Button_Click_folder_setting2(object sender, RoutedEventArgs e)
         {
-            System.Windows.Forms.FolderBrowserDialog dialog = new System.Windows.Forms.FolderBrowserDialog();
-            dialog.Description = "保存フォルダを選択してください。";
+            System.Windows.Forms.OpenFileDialog dialog = new System.Windows.Forms.OpenFileDialog();
+            dialog.Title = "tesseractを選択してください。";
             if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                // A folder dialog returns a directory path, so File.Exists is false for it and the
-                // text box is not changed by this button.
-                if (System.IO.File.Exists(dialog.SelectedPath) == true)
+                if (System.IO.File.Exists(dialog.FileName) == true)
                 {
-                    textbox_tesseract_path.Text = dialog.SelectedPath + @"\";
+                    textbox_tesseract_path.Text = dialog.FileName;
                 }
             }
         }

@@ -66,7 +66,7 @@ namespace WpfApp5
         }
         private static void pdf_get(string url, string page_st)
         {
-            if (!config_bool_read("自働クリア", _Form1))
+            if (config_bool_read("自働クリア", _Form1))
             {
                 _Form1.Dispatcher.Invoke(new del_mes(_Form1.textbox_add), "", 1);
             }
