@@ -177,7 +177,7 @@ namespace WpfApp5
                                 string file_name = Path.GetFileName(path);
                                 path = path.Replace("./", "");
                                 path = path.Replace("/", "\\");
-                                title = path;
+                                title = file_name;
 
                                 // Strips a leading era date and trailing "_N.txt" parts so the
                                 // title is the remaining file name, e.g. "令和3年4月1日 公告_12.txt"

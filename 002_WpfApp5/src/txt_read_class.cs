@@ -18,12 +18,14 @@ namespace WpfApp5
         public static string txt_read(string txt_path, MainWindow _Form1)
         {
 
-            _Form1.Dispatcher.Invoke(new del_mes(_Form1.textbox_add), txt_path + "_.txtを読み取ります。",2);
+            // OCR結果(_.txt)が無ければ、OCRをスルーした既存の.txtを読む
+            string read_path = File.Exists(txt_path + "_.txt") ? txt_path + "_.txt" : txt_path + ".txt";
+            _Form1.Dispatcher.Invoke(new del_mes(_Form1.textbox_add), read_path + "を読み取ります。",2);
             string text = "";
             try
             {
                 // ファイルを開く
-                System.IO.StreamReader sr = new System.IO.StreamReader(txt_path + "_.txt", System.Text.Encoding.GetEncoding("UTF-8"));
+                System.IO.StreamReader sr = new System.IO.StreamReader(read_path, System.Text.Encoding.GetEncoding("UTF-8"));
                 // ファイルを 末尾まで すべて読み込む
                 text = sr.ReadToEnd();
                 sr.Close();
