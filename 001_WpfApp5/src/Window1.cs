@@ -23,10 +23,9 @@ namespace WpfApp5
         }
 
         /// <summary>
-        /// This overload never calls InitializeComponent or hooks Closed, so the radio buttons and
-        /// config saving are not set up.
+        /// Builds the window as the parameterless constructor does and keeps the main window.
         /// </summary>
-        public Window1(MainWindow Window)
+        public Window1(MainWindow Window) : this()
         {
             _Form1 = Window;
         }

@@ -257,7 +257,7 @@ namespace WpfApp5
                 }
                 catch (System.Exception e)
                 {
-                    System.Console.WriteLine(e.Message);
+                    _Form1.Dispatcher.Invoke(new del_mes(_Form1.textbox_add), e.Message, 2);
                     return;
                 }
                 finally

@@ -27,13 +27,15 @@ namespace WpfApp5
             if (File.Exists(db_path))
             {
                 System.Data.SQLite.SQLiteConnection sqlite_connect = null;
+                System.Data.SQLite.SQLiteCommand command = null;
                 System.Data.SQLite.SQLiteDataReader sqlite_data_reader = null;
 
                 try
                 {
                     sqlite_connect = new System.Data.SQLite.SQLiteConnection("Data Source=" + db_path);
                     sqlite_connect.Open();
-                    sqlite_data_reader = new System.Data.SQLite.SQLiteCommand(select_sql, sqlite_connect).ExecuteReader();
+                    command = new System.Data.SQLite.SQLiteCommand(select_sql, sqlite_connect);
+                    sqlite_data_reader = command.ExecuteReader();
 
                     while (sqlite_data_reader.Read())
                     {
@@ -50,6 +52,7 @@ namespace WpfApp5
                     {
                         if (sqlite_data_reader != null) sqlite_data_reader.Close();
                         if (sqlite_connect != null) sqlite_connect.Close();
+                        if (command != null) command.Dispose();
                     }
                     catch (System.Exception e)
                     {
@@ -61,11 +64,13 @@ namespace WpfApp5
                 if (hantei == false)
                 {
                     System.Data.SQLite.SQLiteConnection sqlite_connect2 = null;
+                    System.Data.SQLite.SQLiteCommand command2 = null;
                     try
                     {
                         sqlite_connect2 = new System.Data.SQLite.SQLiteConnection("Data Source=" + db_path);
                         sqlite_connect2.Open();
-                        new System.Data.SQLite.SQLiteCommand(insert_sql, sqlite_connect2).ExecuteNonQuery();
+                        command2 = new System.Data.SQLite.SQLiteCommand(insert_sql, sqlite_connect2);
+                        command2.ExecuteNonQuery();
                     }
                     catch (System.Exception e)
                     {
@@ -76,6 +81,7 @@ namespace WpfApp5
                         try
                         {
                             if (sqlite_connect2 != null) sqlite_connect2.Close();
+                            if (command2 != null) command2.Dispose();
                         }
                         catch (System.Exception)
                         {
@@ -117,6 +123,7 @@ namespace WpfApp5
                 catch (System.Exception e)
                 {
                     _Form1.textbox_add(e.Message, 2);
+                    return;
                 }
                 finally
                 {
@@ -133,8 +140,8 @@ namespace WpfApp5
                 }
             }
 
-            // VACUUM runs even when the file was missing or the delete failed, and it always
-            // reports the reset as finished.
+            // VACUUM runs only when the delete did not fail, and reports the reset only when
+            // it ran.
             VACUUM(db_path, _Form1);
         }
 
@@ -154,6 +161,7 @@ namespace WpfApp5
                     // inside an open transaction, so it uses its own connection.
                     command.CommandText = "VACUUM;";
                     command.ExecuteNonQuery();
+                    _Form1.textbox_add("初期化されました。", 2);
                 }
                 catch (System.Exception e)
                 {
@@ -172,7 +180,6 @@ namespace WpfApp5
                     }
                 }
             }
-            _Form1.textbox_add("初期化されました。", 2);
         }
     }
 }
