@@ -26,10 +26,9 @@ namespace WpfApp5
             read_config_file();
         }
         /// <summary>
-        /// This overload skips InitializeComponent, the Closed hookup and the config read, so its
-        /// controls are never built and nothing is saved on close.
+        /// Builds the window as the parameterless constructor does and keeps the main window.
         /// </summary>
-        public Window1(MainWindow Window)
+        public Window1(MainWindow Window) : this()
         {
             _Form1 = Window;
         }

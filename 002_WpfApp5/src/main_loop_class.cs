@@ -123,7 +123,7 @@ namespace WpfApp5
                     {
                         foreach (HtmlNode list_title in document_node)
                         {
-                            string out_general_page_src = list_title.Attributes["href"].Value;
+                            string out_general_page_src = list_title.Attributes["src"].Value;
                             Uri out_general_page = new Uri(new Uri(url), out_general_page_src);
                             out_general_page_url = out_general_page.AbsoluteUri;
                         }
@@ -134,8 +134,11 @@ namespace WpfApp5
             if (String.IsNullOrEmpty(out_general_page_url))
             {
                 string out_general_page_url1 = regexp_class.reg_chu_kan(html_source, "iframe src=../([a-z0-9]+.html)", _Form1);
-                Uri out_general_page = new Uri(new Uri(url), out_general_page_url1);
-                out_general_page_url = out_general_page.AbsoluteUri; ;
+                if (!String.IsNullOrEmpty(out_general_page_url1))
+                {
+                    Uri out_general_page = new Uri(new Uri(url), out_general_page_url1);
+                    out_general_page_url = out_general_page.AbsoluteUri; ;
+                }
             }
             if (String.IsNullOrEmpty(out_general_page_url))
             {
@@ -168,8 +171,11 @@ namespace WpfApp5
             if (String.IsNullOrEmpty(pdf_src))
             {
                 string pdf_src_read = regexp_class.reg_chu_kan(menber_html_source, "embed src=.pdf/([0-9a-z]+.pdf)", _Form1);
-                Uri pdf_url = new Uri(new Uri(out_general_page_url), pdf_src_read);
-                pdf_src = pdf_url.AbsoluteUri;
+                if (!String.IsNullOrEmpty(pdf_src_read))
+                {
+                    Uri pdf_url = new Uri(new Uri(out_general_page_url), pdf_src_read);
+                    pdf_src = pdf_url.AbsoluteUri;
+                }
             }
             if (!_Form1.stop_flag)
             {
@@ -411,6 +417,7 @@ namespace WpfApp5
             {
                 _Form1.Dispatcher.Invoke(new del_mes(_Form1.textbox_add), message.Message, 2);
                 _Form1.Dispatcher.Invoke(new del_mes(_Form1.textbox_add), "入力されたurlが不正です。", 2);
+                return kiji_list;
             }
             do
             {

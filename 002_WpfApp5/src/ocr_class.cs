@@ -58,8 +58,8 @@ namespace WpfApp5
 
                 if (!File.Exists(tesseract_exe))
                 {
-                    tesseract_exe = "tesseract.exe";
                     _Form1.Dispatcher.Invoke(new del_mes(_Form1.textbox_add), tesseract_exe+":tesseract.exeが無いです。", 2);
+                    tesseract_exe = "tesseract.exe";
                 }
               
             }
@@ -74,6 +74,7 @@ namespace WpfApp5
                 pr.Start();
 
                 pr.WaitForExit();
+                pr.Dispose();
             }
             catch (Exception e)
             {

@@ -33,15 +33,15 @@ namespace WpfApp5
 
                     string at = "delete from table1 where path=@path";
                     Console.WriteLine(at);
-                    SQLiteCommand cmd = new SQLiteCommand(at, cn);
-                    cmd.Parameters.AddWithValue("@path", path);
-                    dr = cmd.ExecuteReader();
+                    cm = new SQLiteCommand(at, cn);
+                    cm.Parameters.AddWithValue("@path", path);
+                    dr = cm.ExecuteReader();
                     Console.WriteLine(dr);
 
                 }
                 catch (Exception d)
                 {
-                    Console.WriteLine(d.Message);
+                    _Form1.Dispatcher.Invoke(new del_mes(_Form1.textbox_add), d.Message, 2);
                 }
                 finally
                 {
@@ -90,8 +90,8 @@ namespace WpfApp5
 
                     string at = "select * from table1";
                     Console.WriteLine(at);
-                    SQLiteCommand cmd = new SQLiteCommand(at, cn);
-                    dr = cmd.ExecuteReader();
+                    cm = new SQLiteCommand(at, cn);
+                    dr = cm.ExecuteReader();
                     int i = 0;
                     while (dr.Read())
                     {
@@ -164,14 +164,15 @@ namespace WpfApp5
             if (File.Exists(db_path))
             {
                 SQLiteConnection cn = null;
+                SQLiteCommand cm = null;
                 SQLiteDataReader dr = null;
 
                 try
                 {
                     cn = new SQLiteConnection(@"Data Source=" + db_path);
                     cn.Open();
-                    SQLiteCommand cmd = new SQLiteCommand(select_sql, cn);
-                    dr = cmd.ExecuteReader();
+                    cm = new SQLiteCommand(select_sql, cn);
+                    dr = cm.ExecuteReader();
 
                     while (dr.Read())
                     {
@@ -194,6 +195,10 @@ namespace WpfApp5
                         {
                             cn.Close();
                         }
+                        if (cm != null)
+                        {
+                            cm.Dispose();
+                        }
                     }
                     catch (Exception e)
                     {
@@ -205,12 +210,13 @@ namespace WpfApp5
                 {
 
                     SQLiteConnection cn3 = null;
+                    SQLiteCommand cmd3 = null;
 
                     try
                     {
                         cn3 = new SQLiteConnection(@"Data Source=" + db_path);
                         cn3.Open();
-                        SQLiteCommand cmd3 = new SQLiteCommand(insert_sql, cn3);
+                        cmd3 = new SQLiteCommand(insert_sql, cn3);
                         cmd3.ExecuteNonQuery();
 
                     }
@@ -225,6 +231,10 @@ namespace WpfApp5
                             if (cn3 != null)
                             {
                                 cn3.Close();
+                            }
+                            if (cmd3 != null)
+                            {
+                                cmd3.Dispose();
                             }
                         }
                         catch (Exception)
@@ -282,8 +292,8 @@ namespace WpfApp5
                     cn.Open();
                     string at = "select * from table1";
                     Console.WriteLine(at);
-                    SQLiteCommand cmd = new SQLiteCommand(at, cn);
-                    dr = cmd.ExecuteReader();
+                    cm = new SQLiteCommand(at, cn);
+                    dr = cm.ExecuteReader();
                     int i = 0;
                     while (dr.Read())
                     {
@@ -378,6 +388,7 @@ namespace WpfApp5
                 catch (Exception e1)
                 {
                     _Form1.textbox_add(e1.Message, 2);
+                    return;
                 }
                 finally
                 {
@@ -420,6 +431,7 @@ namespace WpfApp5
                     cmd = cn.CreateCommand();
                     cmd.CommandText = "VACUUM;";
                     cmd.ExecuteNonQuery();
+                    _Form1.textbox_add("初期化されました。", 2);
                 }
                 catch (Exception e1)
                 {
@@ -447,7 +459,6 @@ namespace WpfApp5
 
             }
 
-            _Form1.textbox_add("初期化されました。", 2);
         }
 
 

@@ -33,6 +33,7 @@ namespace WpfApp5
             catch (Exception e)
             {
                 _Form1.Dispatcher.Invoke(new del_mes(_Form1.textbox_add), e.Message, 2);
+                return text;
             }
 
 
@@ -72,7 +73,7 @@ namespace WpfApp5
                     string name = regexp_class.reg_chu_kan2(aa, @"(再生債務者|債務者)(.+?)(\n|\s)", _Form1);
                     if (string.IsNullOrEmpty(name))
                     {
-                        name = regexp_class.reg_chu_kan_multi2(aa, @"(再生債務者|債務者)(.+?)(\n|\\s)", _Form1);
+                        name = regexp_class.reg_chu_kan_multi2(aa, @"(再生債務者|債務者)(.+?)(\n|\s)", _Form1);
                     }
 
 
@@ -99,9 +100,10 @@ namespace WpfApp5
             {
                 System.IO.File.WriteAllText(txt_path + ".txt", text);
             }
-            catch (Exception)
+            catch (Exception e)
             {
-              
+                _Form1.Dispatcher.Invoke(new del_mes(_Form1.textbox_add), e.Message, 2);
+                return text;
             }
             _Form1.Dispatcher.Invoke(new del_mes(_Form1.textbox_add), txt_path + "_.txtを削除します。",2);
             try
