@@ -79,7 +79,6 @@ namespace WpfApp5
                 try
                 {
                     NameValueCollection col = System.Configuration.ConfigurationManager.AppSettings;
-                    bool_to_text bool_to_text = new bool_to_text();
 
                     // A missing or non-numeric value throws and is reported; values outside 1–3
                     // leave all buttons unchecked.

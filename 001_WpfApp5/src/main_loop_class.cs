@@ -174,10 +174,9 @@ namespace WpfApp5
                                 path = (string)sqlite_data_reader["path"];
 
                                 // 不要な文字列
-                                string file_name = Path.GetFileName(path);
+                                title = Path.GetFileName(path);
                                 path = path.Replace("./", "");
                                 path = path.Replace("/", "\\");
-                                title = file_name;
 
                                 // Strips a leading era date and trailing "_N.txt" parts so the
                                 // title is the remaining file name, e.g. "令和3年4月1日 公告_12.txt"
@@ -250,9 +249,8 @@ namespace WpfApp5
                         });
                     }
 
-                    string th_mes = th_sql_count.ToString();
                     // Reports the number of rows read.
-                    _Form1.Dispatcher.Invoke(new del_mes(_Form1.textbox_add), th_mes, 3);
+                    _Form1.Dispatcher.Invoke(new del_mes(_Form1.textbox_add), th_sql_count.ToString(), 3);
                     return;
                 }
                 catch (System.Exception e)

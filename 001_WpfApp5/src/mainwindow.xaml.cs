@@ -143,7 +143,6 @@ namespace WpfApp5
                 {
                     System.Collections.Specialized.NameValueCollection Collections = ConfigurationManager.AppSettings;
                     string[] text = null;
-                    bool_to_text change_bool = new bool_to_text();
 
                     text = Collections.GetValues("sqliteのパス");
                     // GetValues returns null for a missing key, so indexing it throws. The catch
@@ -176,8 +175,6 @@ namespace WpfApp5
                 {
                     Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
                     AppSettingsSection appSettings = config.AppSettings;
-                    bool_to_text change_bool = new bool_to_text();
-            
 
                     appSettings.Settings["キーワード"].Value = text_keyword.Text;
                     appSettings.Settings["sqliteのパス"].Value = text_db_path.Text;

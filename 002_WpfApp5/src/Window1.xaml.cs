@@ -158,7 +158,6 @@ namespace WpfApp5
                     NameValueCollection settings;
                     settings = System.Configuration.ConfigurationManager.AppSettings;
                     string[] setting_value={};
-                    bool_to_text mm = new bool_to_text();
                     // GetValues returns null for a missing key, so indexing it throws and the
                     // catch below reports it; keys read before the missing one keep their loaded
                     // values.

@@ -16,11 +16,6 @@ namespace WpfApp5
         public static void web_cleint_down(string url, string path, MainWindow _Form1)
         {
 
-            // ダウンロードするファイルのURI
-            string uri = url;
-            // 保存場所
-            string path_dw = path;
-
             // This sets the protocol list for the whole process, so every later connection also
             // uses it, not just this download.
             ServicePointManager.SecurityProtocol =
@@ -30,13 +25,13 @@ namespace WpfApp5
                                             ;
 
             var regex = new Regex(@"^https?.*", RegexOptions.IgnoreCase);
-            if (!regex.IsMatch(uri))
+            if (!regex.IsMatch(url))
             {
                 return;
             }
 
             var regex_pdf = new Regex(@".pdf", RegexOptions.IgnoreCase);
-            if (!regex_pdf.IsMatch(uri))
+            if (!regex_pdf.IsMatch(url))
             {
                 return;
             }
@@ -54,11 +49,11 @@ namespace WpfApp5
 
                 WebClient wc = new WebClient();
 
-                _Form1.Dispatcher.Invoke(new del_mes(_Form1.textbox_add), uri + "をダウンロードしてます。", 2);
+                _Form1.Dispatcher.Invoke(new del_mes(_Form1.textbox_add), url + "をダウンロードしてます。", 2);
 
                 try
                 {
-                    wc.DownloadFile(uri, path_dw);
+                    wc.DownloadFile(url, path);
                 }
                 catch (Exception ex)
                 {

@@ -137,7 +137,7 @@ namespace WpfApp5
                 if (!String.IsNullOrEmpty(out_general_page_url1))
                 {
                     Uri out_general_page = new Uri(new Uri(url), out_general_page_url1);
-                    out_general_page_url = out_general_page.AbsoluteUri; ;
+                    out_general_page_url = out_general_page.AbsoluteUri;
                 }
             }
             if (String.IsNullOrEmpty(out_general_page_url))

@@ -24,16 +24,14 @@ namespace WpfApp5
                 SQLiteCommand cm = null;
                 SQLiteDataReader dr = null;
 
-                string sql = "";
                 try
                 {
                     cn = new SQLiteConnection(@"Data Source=" + db_path);
                     cn.Open();
-                    Console.WriteLine(sql);
 
-                    string at = "delete from table1 where path=@path";
-                    Console.WriteLine(at);
-                    cm = new SQLiteCommand(at, cn);
+                    string sql = "delete from table1 where path=@path";
+                    Console.WriteLine(sql);
+                    cm = new SQLiteCommand(sql, cn);
                     cm.Parameters.AddWithValue("@path", path);
                     dr = cm.ExecuteReader();
                     Console.WriteLine(dr);
@@ -78,24 +76,20 @@ namespace WpfApp5
                 SQLiteCommand cm = null;
                 SQLiteDataReader dr = null;
 
-                string sql = "";
                 try
                 {
 
                     cn = new SQLiteConnection(@"Data Source=" + db_path);
                     cn.Open();
+
+
+
+                    string sql = "select * from table1";
                     Console.WriteLine(sql);
-
-
-
-                    string at = "select * from table1";
-                    Console.WriteLine(at);
-                    cm = new SQLiteCommand(at, cn);
+                    cm = new SQLiteCommand(sql, cn);
                     dr = cm.ExecuteReader();
-                    int i = 0;
                     while (dr.Read())
                     {
-                        i++;
                         if (_Form1.stop_flag == false)
                         {
                             if (dr != null)
@@ -290,14 +284,12 @@ namespace WpfApp5
                     
                     cn = new SQLiteConnection(@"Data Source=" + db_path);
                     cn.Open();
-                    string at = "select * from table1";
-                    Console.WriteLine(at);
-                    cm = new SQLiteCommand(at, cn);
+                    string sql = "select * from table1";
+                    Console.WriteLine(sql);
+                    cm = new SQLiteCommand(sql, cn);
                     dr = cm.ExecuteReader();
-                    int i = 0;
                     while (dr.Read())
                     {
-                        i++;
                         if (_Form1.stop_flag == false)
                         {
                             if (dr != null)

@@ -45,7 +45,6 @@ namespace WpfApp5
 
 
                 List<string> lis = regexp_class.reg_chu_multi_Array(text, @"\n((令和|平成)[0-9]+年.+?第[0-9]+号\n.+?(県|府|都|道|市|町|村).+?\n(債務者|再生債務者).+?)\n", _Form1);
-                List<string> lis2 = regexp_class.reg_chu_multi_Array(text, "債務者", _Form1);
 
                 try
                 {
