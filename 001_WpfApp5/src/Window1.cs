@@ -82,7 +82,7 @@ namespace WpfApp5
 
                     // A missing or non-numeric value throws and is reported; values outside 1–3
                     // leave all buttons unchecked.
-                    int th_int = int.Parse(col.GetValues("表示タイプ")[0].ToString());
+                    int th_int = int.Parse(col.GetValues("表示タイプ")[0]);
 
                     if (th_int == 1) this.radio_txt.IsChecked = true;
                     if (th_int == 2) this.radio_jpg.IsChecked = true;

@@ -27,7 +27,7 @@ namespace WpfApp5
             string th_st = "";
             try
             {
-                th_st = System.Configuration.ConfigurationManager.AppSettings.GetValues(keyword)[0].ToString();
+                th_st = System.Configuration.ConfigurationManager.AppSettings.GetValues(keyword)[0];
             }
             catch (System.Exception e)
             {
@@ -42,7 +42,7 @@ namespace WpfApp5
             int th_int = 0;
             try
             {
-                th_int = int.Parse(System.Configuration.ConfigurationManager.AppSettings.GetValues(keyword)[0].ToString());
+                th_int = int.Parse(System.Configuration.ConfigurationManager.AppSettings.GetValues(keyword)[0]);
             }
             catch (System.Exception e)
             {
@@ -57,7 +57,7 @@ namespace WpfApp5
             bool th_int = false;
             try
             {
-                th_int = bool_to_text.to_bool(System.Configuration.ConfigurationManager.AppSettings.GetValues(keyword)[0].ToString());
+                th_int = bool_to_text.to_bool(System.Configuration.ConfigurationManager.AppSettings.GetValues(keyword)[0]);
             }
             catch (System.Exception e)
             {
@@ -321,7 +321,7 @@ namespace WpfApp5
             bool th_int = false;
             try
             {
-                th_int = bool_to_text.to_bool(System.Configuration.ConfigurationManager.AppSettings.GetValues(keyword)[0].ToString());
+                th_int = bool_to_text.to_bool(System.Configuration.ConfigurationManager.AppSettings.GetValues(keyword)[0]);
             }
             catch (System.Exception e)
             {

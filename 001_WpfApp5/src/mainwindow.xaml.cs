@@ -147,9 +147,9 @@ namespace WpfApp5
                     text = Collections.GetValues("sqliteのパス");
                     // GetValues returns null for a missing key, so indexing it throws. The catch
                     // then shows a message and leaves the remaining boxes unfilled.
-                    text_db_path.Text = text[0].ToString();
+                    text_db_path.Text = text[0];
                     text = Collections.GetValues("キーワード");
-                    text_keyword.Text = text[0].ToString();
+                    text_keyword.Text = text[0];
 
                 }
                 catch (Exception ex)
@@ -245,7 +245,7 @@ namespace WpfApp5
             String val = "";
             try
             {
-                val = System.Configuration.ConfigurationManager.AppSettings.GetValues(keyword)[0].ToString();
+                val = System.Configuration.ConfigurationManager.AppSettings.GetValues(keyword)[0];
                 
             }
             catch (Exception ex)
@@ -283,7 +283,7 @@ namespace WpfApp5
                 try
                 {
 
-                    int kk = int.Parse(System.Configuration.ConfigurationManager.AppSettings.GetValues("表示タイプ")[0].ToString());
+                    int kk = int.Parse(System.Configuration.ConfigurationManager.AppSettings.GetValues("表示タイプ")[0]);
                     if (kk == 1)
                     {
                         select_type = 0;

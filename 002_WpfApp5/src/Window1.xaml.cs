@@ -162,17 +162,17 @@ namespace WpfApp5
                     // catch below reports it; keys read before the missing one keep their loaded
                     // values.
                     setting_value = settings.GetValues("保存フォルダ");
-                    textbox_down_folder.Text = setting_value[0].ToString();
+                    textbox_down_folder.Text = setting_value[0];
                     setting_value = settings.GetValues("tesseractのフルパス");
-                    textbox_tesseract_path.Text = setting_value[0].ToString();
+                    textbox_tesseract_path.Text = setting_value[0];
                     setting_value = settings.GetValues("自働クリア");
                     // The stored text is turned back into a bool by bool_to_text.to_bool, the
                     // partner of to_st used when saving.
-                    check_clear.IsChecked = bool_to_text.to_bool(setting_value[0].ToString());
+                    check_clear.IsChecked = bool_to_text.to_bool(setting_value[0]);
                     setting_value = settings.GetValues("本紙のみを取得");
-                    check_honshi.IsChecked = bool_to_text.to_bool(setting_value[0].ToString());
+                    check_honshi.IsChecked = bool_to_text.to_bool(setting_value[0]);
                     setting_value = settings.GetValues("tesseractをフルパスで取得する");
-                    check_tesseract.IsChecked = bool_to_text.to_bool(setting_value[0].ToString());
+                    check_tesseract.IsChecked = bool_to_text.to_bool(setting_value[0]);
                 }
                 catch (System.Exception e)
                 {

@@ -28,7 +28,7 @@ namespace WpfApp5
             try
             {
                 //configファイルから値を取得する
-                text_get = ConfigurationManager.AppSettings.GetValues(keyword)[0].ToString();
+                text_get = ConfigurationManager.AppSettings.GetValues(keyword)[0];
             }
             catch (Exception message)
             {
@@ -42,7 +42,7 @@ namespace WpfApp5
             try
             {
                 //configファイルから値を取得する
-                int_get = int.Parse(ConfigurationManager.AppSettings.GetValues(keyword)[0].ToString());
+                int_get = int.Parse(ConfigurationManager.AppSettings.GetValues(keyword)[0]);
             }
             catch (Exception message)
             {
@@ -56,7 +56,7 @@ namespace WpfApp5
             try
             {
                 //configファイルから値を取得する
-                text_get = bool_to_text.to_bool(ConfigurationManager.AppSettings.GetValues(keyword)[0].ToString());
+                text_get = bool_to_text.to_bool(ConfigurationManager.AppSettings.GetValues(keyword)[0]);
             }
             catch (Exception message)
             {
@@ -1135,7 +1135,7 @@ namespace WpfApp5
             try
             {
                 //configファイルから値を取得する
-                text_get = bool_to_text.to_bool(ConfigurationManager.AppSettings.GetValues(keyword)[0].ToString());
+                text_get = bool_to_text.to_bool(ConfigurationManager.AppSettings.GetValues(keyword)[0]);
             }
             catch (Exception message)
             {

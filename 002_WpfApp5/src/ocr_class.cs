@@ -18,7 +18,7 @@ namespace WpfApp5
             bool bool_flag = false;
             try
             {
-                bool_flag = bool_to_text.to_bool(System.Configuration.ConfigurationManager.AppSettings.GetValues(keyword)[0].ToString());
+                bool_flag = bool_to_text.to_bool(System.Configuration.ConfigurationManager.AppSettings.GetValues(keyword)[0]);
 
             }
             catch (Exception e)
@@ -35,7 +35,7 @@ namespace WpfApp5
             string config_str = "";
             try
             {
-                config_str = (System.Configuration.ConfigurationManager.AppSettings.GetValues(keyword)[0].ToString());
+                config_str = System.Configuration.ConfigurationManager.AppSettings.GetValues(keyword)[0];
 
             }
             catch (Exception e)
