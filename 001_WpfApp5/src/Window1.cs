@@ -41,8 +41,8 @@ namespace WpfApp5
             {
                 try
                 {
-                    Configuration xfg = ConfigurationManager.OpenExeConfiguration(System.Configuration.ConfigurationUserLevel.None);
-                    AppSettingsSection appsection = xfg.AppSettings;
+                    Configuration config = ConfigurationManager.OpenExeConfiguration(System.Configuration.ConfigurationUserLevel.None);
+                    AppSettingsSection appsection = config.AppSettings;
 
                     // Display type codes: 1 = txt, 2 = jpg, 3 = pdf; with nothing checked the
                     // default of 1 is saved.
@@ -55,7 +55,7 @@ namespace WpfApp5
                     // returns null and the error box is shown.
                     appsection.Settings["表示タイプ"].Value = th_int.ToString();
 
-                    xfg.Save(ConfigurationSaveMode.Modified);
+                    config.Save(ConfigurationSaveMode.Modified);
 
                     // Refresh so later AppSettings reads return the new value instead of the
                     // cached one.

@@ -20,11 +20,11 @@ namespace WpfApp5
         /// <summary>
         /// Inverse of to_bool: true maps to "1" and false to "0", so saved values round-trip.
         /// </summary>
-        public static string to_st(bool text)
+        public static string to_st(bool flag)
         {
             string th_text = "";
-            if (text) th_text = "1";
-            if (!text) th_text = "0";
+            if (flag) th_text = "1";
+            if (!flag) th_text = "0";
             return th_text;
         }
     }

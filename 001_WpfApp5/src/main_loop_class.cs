@@ -54,17 +54,17 @@ namespace WpfApp5
 
         private static bool config_bool_read(string keyword, MainWindow _Form1)
         {
-            bool th_int = false;
+            bool th_bool = false;
             try
             {
-                th_int = bool_to_text.to_bool(System.Configuration.ConfigurationManager.AppSettings.GetValues(keyword)[0]);
+                th_bool = bool_to_text.to_bool(System.Configuration.ConfigurationManager.AppSettings.GetValues(keyword)[0]);
             }
             catch (System.Exception e)
             {
                 _Form1.Dispatcher.Invoke(new del_mes(_Form1.textbox_add), (e.Message + e.StackTrace), 2);
             }
 
-            return th_int;
+            return th_bool;
         }
 
         /// <summary>
@@ -318,17 +318,17 @@ namespace WpfApp5
 
         private bool config_bool_read(string keyword)
         {
-            bool th_int = false;
+            bool th_bool = false;
             try
             {
-                th_int = bool_to_text.to_bool(System.Configuration.ConfigurationManager.AppSettings.GetValues(keyword)[0]);
+                th_bool = bool_to_text.to_bool(System.Configuration.ConfigurationManager.AppSettings.GetValues(keyword)[0]);
             }
             catch (System.Exception e)
             {
                 System.Console.WriteLine(e.Message + e.StackTrace);
             }
 
-            return th_int;
+            return th_bool;
         }
     }
 }

@@ -60,9 +60,9 @@ namespace WpfApp5
         private void Button_Click_setting_open(object sender, RoutedEventArgs e)
         {
 
-            Window1 weather = new Window1();
+            Window1 window1 = new Window1();
 
-            weather.Show();
+            window1.Show();
         }
        
         private delegate void del_mes(string mes_del,int select);
@@ -74,7 +74,7 @@ namespace WpfApp5
             // is left to main_loop_class, so starting twice is blocked only if it does that.
             if (end_flag == true)
             {
-                Thread thread = new Thread(start_thread5);
+                Thread thread = new Thread(search_start_thread);
                 thread.Start();
 
             }
@@ -124,7 +124,7 @@ namespace WpfApp5
         /// Runs on the background thread. main_loop_class receives this window so it can read the
         /// flags and call back into it.
         /// </summary>
-        private void start_thread5()
+        private void search_start_thread()
         {
             
             main_loop_class main_loop = new main_loop_class(this);
@@ -283,16 +283,16 @@ namespace WpfApp5
                 try
                 {
 
-                    int kk = int.Parse(System.Configuration.ConfigurationManager.AppSettings.GetValues("表示タイプ")[0]);
-                    if (kk == 1)
+                    int display_type = int.Parse(System.Configuration.ConfigurationManager.AppSettings.GetValues("表示タイプ")[0]);
+                    if (display_type == 1)
                     {
                         select_type = 0;
                     }
-                    if (kk == 2)
+                    if (display_type == 2)
                     {
                         select_type = 2;
                     }
-                    if (kk == 3)
+                    if (display_type == 3)
                     {
                         select_type = 3;
                     }
@@ -354,9 +354,9 @@ namespace WpfApp5
                     p.Start();
                 }
             }
-            catch (Exception mm)
+            catch (Exception ex)
             {
-                Console.WriteLine(mm.Message);
+                Console.WriteLine(ex.Message);
             }
         }
 
