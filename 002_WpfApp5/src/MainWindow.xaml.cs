@@ -49,22 +49,22 @@ namespace WpfApp5
             }
         }
         /// <summary>
-        /// selelct_c picks the action: 1 sets Minimum, 2 Maximum, 3 Value. Any other number does
+        /// select_c picks the action: 1 sets Minimum, 2 Maximum, 3 Value. Any other number does
         /// nothing.
         /// </summary>
-        public void prog2(int value ,int selelct_c)
+        public void prog2(int value ,int select_c)
         {
             try
             {
-                if (selelct_c == 1)
+                if (select_c == 1)
                 {
                     prog_kiji.Minimum = value;
                 }
-                if (selelct_c == 2)
+                if (select_c == 2)
                 {
                     prog_kiji.Maximum = value;
                 }
-                if (selelct_c == 3)
+                if (select_c == 3)
                 {
                     // A value above Maximum is dropped rather than clamped, so set Maximum (2)
                     // before sending values (3).
@@ -79,19 +79,19 @@ namespace WpfApp5
                 System.Console.WriteLine(e.Message + e.StackTrace);
             }
         }
-        public void prog(int value, int selelct_c)
+        public void prog(int value, int select_c)
         {
             try
             {
-                if (selelct_c == 1)
+                if (select_c == 1)
                 {
                     prog_page.Minimum = value;
                 }
-                if (selelct_c == 2)
+                if (select_c == 2)
                 {
                     prog_page.Maximum = value;
                 }
-                if (selelct_c == 3)
+                if (select_c == 3)
                 {
                     if (prog_page.Maximum >= value)
                     {
@@ -103,14 +103,14 @@ namespace WpfApp5
             }
         }
 
-        public string clipboad_get()
+        public string clipboard_get()
         {
-            string ss = "";
+            string clipboard_text = "";
             if (Clipboard.ContainsText())
             {
-                ss = Clipboard.GetText();
+                clipboard_text = Clipboard.GetText();
             }
-            return ss;
+            return clipboard_text;
         }
 
         public string input_url
@@ -172,30 +172,30 @@ namespace WpfApp5
                 text_mutli_genzai.Text = mes_val;
             }
         }
-        private void start_thread6()
+        private void hasan_write_start_thread()
         {
-            main_loop_class mm = new main_loop_class(this);
-            mm.hasan_wirte_start();
+            main_loop_class main_loop = new main_loop_class(this);
+            main_loop.hasan_write_start();
         }
-        private void start_thread5()
+        private void new_start_thread()
         {
-            main_loop_class mm = new main_loop_class(this);
-            mm.new_start();
+            main_loop_class main_loop = new main_loop_class(this);
+            main_loop.new_start();
         }
-        private void start_thread2()
+        private void kako_start_thread()
         {
-            main_loop_class mm = new main_loop_class(this);
-            mm.kako_start();
+            main_loop_class main_loop = new main_loop_class(this);
+            main_loop.kako_start();
         }
-        private void start_thread10()
+        private void kako_tochu_start_thread()
         {
-            main_loop_class mm = new main_loop_class(this);
-            mm.kako_tochu_start();
+            main_loop_class main_loop = new main_loop_class(this);
+            main_loop.kako_tochu_start();
         }
-        private void start_thread11()
+        private void dead_link_check_start_thread()
         {
-            main_loop_class mm = new main_loop_class(this);
-            mm.dead_link_check_start();
+            main_loop_class main_loop = new main_loop_class(this);
+            main_loop.dead_link_check_start();
         }
         private void Form1_Load(object sender, System.EventArgs e)
         {
@@ -230,7 +230,7 @@ namespace WpfApp5
                     textbox_add("入力がurlが不正です。。",2);
                     return;
                 }
-                System.Threading.Thread main_thread = new System.Threading.Thread(start_thread10);
+                System.Threading.Thread main_thread = new System.Threading.Thread(kako_tochu_start_thread);
                 main_thread.Start();
             }
             else
@@ -243,7 +243,7 @@ namespace WpfApp5
         {
             if (end_flag == true)
             {
-                System.Threading.Thread main_thread = new System.Threading.Thread(start_thread6);
+                System.Threading.Thread main_thread = new System.Threading.Thread(hasan_write_start_thread);
                 main_thread.Start();
             }
             else
@@ -256,7 +256,7 @@ namespace WpfApp5
         {
             if (end_flag == true)
             {
-                System.Threading.Thread main_thread = new System.Threading.Thread(start_thread2);
+                System.Threading.Thread main_thread = new System.Threading.Thread(kako_start_thread);
                 main_thread.Start();
             }
             else
@@ -269,7 +269,7 @@ namespace WpfApp5
         {
             if (end_flag == true)
             {
-                System.Threading.Thread main_thread = new System.Threading.Thread(start_thread5);
+                System.Threading.Thread main_thread = new System.Threading.Thread(new_start_thread);
                 main_thread.Start();
             }
             else
@@ -294,7 +294,7 @@ namespace WpfApp5
                     input_url = Clipboard.GetText();
                     if (end_flag == true)
                     {
-                        System.Threading.Thread kanpou = new System.Threading.Thread(start_thread);
+                        System.Threading.Thread kanpou = new System.Threading.Thread(single_start_thread);
                         kanpou.Start();
                     }
                     else
@@ -307,7 +307,7 @@ namespace WpfApp5
                     input_url = Clipboard.GetText();
                     if (end_flag == true)
                     {
-                        System.Threading.Thread kanpou = new System.Threading.Thread(start_thread3);
+                        System.Threading.Thread kanpou = new System.Threading.Thread(month_start_thread);
                         kanpou.Start();
                     }
                     else
@@ -341,7 +341,7 @@ namespace WpfApp5
                     input_url = url;
                     if (end_flag == true)
                     {
-                        System.Threading.Thread kanpou = new System.Threading.Thread(start_thread);
+                        System.Threading.Thread kanpou = new System.Threading.Thread(single_start_thread);
                         kanpou.Start();
                     }
                     else
@@ -355,7 +355,7 @@ namespace WpfApp5
                     input_url = url;
                     if (end_flag == true)
                     {
-                        System.Threading.Thread kanpou = new System.Threading.Thread(start_thread3);
+                        System.Threading.Thread kanpou = new System.Threading.Thread(month_start_thread);
                         kanpou.Start();
                     }
                     else
@@ -365,15 +365,15 @@ namespace WpfApp5
                 }
             }
         }
-        private void start_thread()
+        private void single_start_thread()
         {
-            main_loop_class mm = new main_loop_class(this);
-            mm.single_start();
+            main_loop_class main_loop = new main_loop_class(this);
+            main_loop.single_start();
         }
-        private void start_thread3()
+        private void month_start_thread()
         {
-            main_loop_class mm = new main_loop_class(this);
-            mm.month_start();
+            main_loop_class main_loop = new main_loop_class(this);
+            main_loop.month_start();
         }
 
         /// <summary>
@@ -404,7 +404,7 @@ namespace WpfApp5
             // another worker.
             if (System.Windows.Forms.MessageBox.Show("リンクチェックしますか？", "確認", System.Windows.Forms.MessageBoxButtons.YesNoCancel, System.Windows.Forms.MessageBoxIcon.Exclamation, System.Windows.Forms.MessageBoxDefaultButton.Button2) == System.Windows.Forms.DialogResult.Yes)
             {
-                System.Threading.Thread main_thread = new System.Threading.Thread(start_thread11);
+                System.Threading.Thread main_thread = new System.Threading.Thread(dead_link_check_start_thread);
                 main_thread.Start();
             }
         }

@@ -26,21 +26,21 @@ namespace WpfApp5
         /// <summary>
         /// Returns "1" for true and "0" for false, so to_bool reads it back unchanged.
         /// </summary>
-        public static string to_st(bool text)
+        public static string to_st(bool flag)
         {
-            string bl = "";
+            string th_text = "";
 
-            if (text == true)
+            if (flag == true)
             {
-                bl = "1";
+                th_text = "1";
             }
 
-            if (text == false)
+            if (flag == false)
             {
-                bl = "0";
+                th_text = "0";
             }
 
-            return bl;
+            return th_text;
         }
 
     }

@@ -13,7 +13,7 @@ namespace WpfApp5
         /// Downloads url to path unless path already exists. Addresses not starting with http or
         /// https, and addresses without pdf in them, return without any message.
         /// </summary>
-        public static void web_cleint_down(string url, string path, MainWindow _Form1)
+        public static void web_client_down(string url, string path, MainWindow _Form1)
         {
 
             // This sets the protocol list for the whole process, so every later connection also

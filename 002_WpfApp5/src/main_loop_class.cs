@@ -52,17 +52,17 @@ namespace WpfApp5
         }
         private static bool config_bool_read(string keyword, MainWindow _Form1)
         {
-            bool text_get = false;
+            bool bool_get = false;
             try
             {
                 //configファイルから値を取得する
-                text_get = bool_to_text.to_bool(ConfigurationManager.AppSettings.GetValues(keyword)[0]);
+                bool_get = bool_to_text.to_bool(ConfigurationManager.AppSettings.GetValues(keyword)[0]);
             }
             catch (Exception message)
             {
                 _Form1.Dispatcher.Invoke(new del_mes(_Form1.textbox_add), message.Message + message.StackTrace, 2);
             }
-            return text_get;
+            return bool_get;
         }
         private static void pdf_get(string url, string page_st)
         {
@@ -146,12 +146,12 @@ namespace WpfApp5
             }
             _Form1.Dispatcher.Invoke(new del_mes(_Form1.textbox_add), out_general_page_url + "を取得します", 2);
 
-            string menber_html_source = web_get_class.web_get_kan(out_general_page_url, _Form1);
+            string member_html_source = web_get_class.web_get_kan(out_general_page_url, _Form1);
             string pdf_src = "";
             try
             {
                 doc.OptionFixNestedTags = true;
-                doc.LoadHtml(menber_html_source);
+                doc.LoadHtml(member_html_source);
                 if (doc.DocumentNode.SelectNodes("//embed/@src") != null)
                 {
                     List<HtmlNode> document_node;
@@ -170,7 +170,7 @@ namespace WpfApp5
             catch (Exception) { }
             if (String.IsNullOrEmpty(pdf_src))
             {
-                string pdf_src_read = regexp_class.reg_chu_kan(menber_html_source, "embed src=.pdf/([0-9a-z]+.pdf)", _Form1);
+                string pdf_src_read = regexp_class.reg_chu_kan(member_html_source, "embed src=.pdf/([0-9a-z]+.pdf)", _Form1);
                 if (!String.IsNullOrEmpty(pdf_src_read))
                 {
                     Uri pdf_url = new Uri(new Uri(out_general_page_url), pdf_src_read);
@@ -189,12 +189,12 @@ namespace WpfApp5
                 //保存先
                 string pdf_hozon = save_folder_day + "/" + file_name;
 
-                down_class.web_cleint_down(pdf_src, pdf_hozon, _Form1);
+                down_class.web_client_down(pdf_src, pdf_hozon, _Form1);
                 string basename = date + "_" + page_st;
-                string save_url = save_folder_day + "/" + basename + ".jpg";
+                string jpg_path = save_folder_day + "/" + basename + ".jpg";
                 string hozon_basename_folder = save_folder_day + "/" + basename;
 
-                image_save_class.image_save(pdf_hozon, basename, save_url, page_st, _Form1);
+                image_save_class.image_save(pdf_hozon, basename, jpg_path, page_st, _Form1);
                 if (!_Form1.stop_flag)
                 {
                     return;
@@ -206,7 +206,7 @@ namespace WpfApp5
                 }
                 if (!File.Exists(hozon_basename_folder + ".txt"))
                 {
-                    ocr_class.tesseract(save_url, hozon_basename_folder, _Form1);
+                    ocr_class.tesseract(jpg_path, hozon_basename_folder, _Form1);
                 }
                 if (!_Form1.stop_flag)
                 {
@@ -982,7 +982,7 @@ namespace WpfApp5
         {
             sqlite.sql_hasan_write(_Form1);
         }
-        public void hasan_wirte_start()
+        public void hasan_write_start()
         {
             //ストップフラグをたてる
             _Form1.stop_flag = true;
@@ -1131,17 +1131,17 @@ namespace WpfApp5
         }
         private bool config_bool_read(string keyword)
         {
-            bool text_get = false;
+            bool bool_get = false;
             try
             {
                 //configファイルから値を取得する
-                text_get = bool_to_text.to_bool(ConfigurationManager.AppSettings.GetValues(keyword)[0]);
+                bool_get = bool_to_text.to_bool(ConfigurationManager.AppSettings.GetValues(keyword)[0]);
             }
             catch (Exception message)
             {
                 Console.WriteLine(message.Message + message.StackTrace);
             }
-            return text_get;
+            return bool_get;
         }
 
         /// <summary>

@@ -44,11 +44,11 @@ namespace WpfApp5
 
 
 
-                List<string> lis = regexp_class.reg_chu_multi_Array(text, @"\n((令和|平成)[0-9]+年.+?第[0-9]+号\n.+?(県|府|都|道|市|町|村).+?\n(債務者|再生債務者).+?)\n", _Form1);
+                List<string> saimusha_list = regexp_class.reg_chu_multi_Array(text, @"\n((令和|平成)[0-9]+年.+?第[0-9]+号\n.+?(県|府|都|道|市|町|村).+?\n(債務者|再生債務者).+?)\n", _Form1);
 
                 try
                 {
-                    _Form1.Dispatcher.Invoke(new del_mes(_Form1.textbox_add), "取得債務者数：" + lis.Count.ToString(), 2);
+                    _Form1.Dispatcher.Invoke(new del_mes(_Form1.textbox_add), "取得債務者数：" + saimusha_list.Count.ToString(), 2);
                 }
                 catch (Exception)
                 {
@@ -58,27 +58,27 @@ namespace WpfApp5
                 string txt_path_sql = txt_path.Replace("'", "''");
 
 
-                foreach (string aa in lis)
+                foreach (string saimusha_text in saimusha_list)
                 {
 
                     if (_Form1.stop_flag == false)
                     {
                         break;
                     }
-                    Console.WriteLine(aa);
+                    Console.WriteLine(saimusha_text);
 
-                    string jusho = regexp_class.reg_chu_kan(aa, @"\n(.+?(県|府|都|道|市|町|村).+?)(\n|\s)", _Form1);
+                    string jusho = regexp_class.reg_chu_kan(saimusha_text, @"\n(.+?(県|府|都|道|市|町|村).+?)(\n|\s)", _Form1);
 
-                    string name = regexp_class.reg_chu_kan2(aa, @"(再生債務者|債務者)(.+?)(\n|\s)", _Form1);
+                    string name = regexp_class.reg_chu_kan2(saimusha_text, @"(再生債務者|債務者)(.+?)(\n|\s)", _Form1);
                     if (string.IsNullOrEmpty(name))
                     {
-                        name = regexp_class.reg_chu_kan_multi2(aa, @"(再生債務者|債務者)(.+?)(\n|\s)", _Form1);
+                        name = regexp_class.reg_chu_kan_multi2(saimusha_text, @"(再生債務者|債務者)(.+?)(\n|\s)", _Form1);
                     }
 
 
                     if (string.IsNullOrEmpty(jusho))
                     {
-                        jusho = regexp_class.reg_chu_kan_multi(aa, @"\n(.+?(県|府|都|道|市|町|村).+?)(\n|\s)", _Form1);
+                        jusho = regexp_class.reg_chu_kan_multi(saimusha_text, @"\n(.+?(県|府|都|道|市|町|村).+?)(\n|\s)", _Form1);
                     }
                     name = name.Replace("'", "''");
                     jusho = jusho.Replace("'", "''");
