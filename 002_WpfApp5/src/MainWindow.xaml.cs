@@ -294,8 +294,8 @@ namespace WpfApp5
                     input_url = Clipboard.GetText();
                     if (end_flag == true)
                     {
-                        System.Threading.Thread kanpou = new System.Threading.Thread(single_start_thread);
-                        kanpou.Start();
+                        System.Threading.Thread main_thread = new System.Threading.Thread(single_start_thread);
+                        main_thread.Start();
                     }
                     else
                     {
@@ -307,8 +307,8 @@ namespace WpfApp5
                     input_url = Clipboard.GetText();
                     if (end_flag == true)
                     {
-                        System.Threading.Thread kanpou = new System.Threading.Thread(month_start_thread);
-                        kanpou.Start();
+                        System.Threading.Thread main_thread = new System.Threading.Thread(month_start_thread);
+                        main_thread.Start();
                     }
                     else
                     {
@@ -341,8 +341,8 @@ namespace WpfApp5
                     input_url = url;
                     if (end_flag == true)
                     {
-                        System.Threading.Thread kanpou = new System.Threading.Thread(single_start_thread);
-                        kanpou.Start();
+                        System.Threading.Thread main_thread = new System.Threading.Thread(single_start_thread);
+                        main_thread.Start();
                     }
                     else
                     {
@@ -355,8 +355,8 @@ namespace WpfApp5
                     input_url = url;
                     if (end_flag == true)
                     {
-                        System.Threading.Thread kanpou = new System.Threading.Thread(month_start_thread);
-                        kanpou.Start();
+                        System.Threading.Thread main_thread = new System.Threading.Thread(month_start_thread);
+                        main_thread.Start();
                     }
                     else
                     {

@@ -121,9 +121,9 @@ namespace WpfApp5
                     document_node = doc.DocumentNode.SelectNodes("//iframe/@src").ToList();
                     if (document_node != null)
                     {
-                        foreach (HtmlNode list_title in document_node)
+                        foreach (HtmlNode iframe_node in document_node)
                         {
-                            string out_general_page_src = list_title.Attributes["src"].Value;
+                            string out_general_page_src = iframe_node.Attributes["src"].Value;
                             Uri out_general_page = new Uri(new Uri(url), out_general_page_src);
                             out_general_page_url = out_general_page.AbsoluteUri;
                         }
@@ -133,10 +133,10 @@ namespace WpfApp5
             catch (Exception) { }
             if (String.IsNullOrEmpty(out_general_page_url))
             {
-                string out_general_page_url1 = regexp_class.reg_chu_kan(html_source, "iframe src=../([a-z0-9]+.html)", _Form1);
-                if (!String.IsNullOrEmpty(out_general_page_url1))
+                string out_general_page_read = regexp_class.reg_chu_kan(html_source, "iframe src=../([a-z0-9]+.html)", _Form1);
+                if (!String.IsNullOrEmpty(out_general_page_read))
                 {
-                    Uri out_general_page = new Uri(new Uri(url), out_general_page_url1);
+                    Uri out_general_page = new Uri(new Uri(url), out_general_page_read);
                     out_general_page_url = out_general_page.AbsoluteUri;
                 }
             }
@@ -158,9 +158,9 @@ namespace WpfApp5
                     document_node = doc.DocumentNode.SelectNodes("//embed/@src").ToList();
                     if (document_node != null)
                     {
-                        foreach (HtmlNode list_title in document_node)
+                        foreach (HtmlNode embed_node in document_node)
                         {
-                            string pdf_src_src = list_title.Attributes["src"].Value;
+                            string pdf_src_src = embed_node.Attributes["src"].Value;
                             Uri pdf_url = new Uri(new Uri(out_general_page_url), pdf_src_src);
                             pdf_src = pdf_url.AbsoluteUri;
                         }
